@@ -157,6 +157,8 @@ namespace Fenmo
         /// </summary>
         void Godu2()
         {
+            _max2 = _rongqi.transform.localToWorldMatrix.MultiplyPoint(new Vector3(0, _max, 0)).y;
+            _min2 = _rongqi.transform.localToWorldMatrix.MultiplyPoint(new Vector3(0, _min, 0)).y;
             _gaodu2 = CaculteRevert(_max2, _min2, gaodu);
             _gaodu3 = _rongqi.transform.InverseTransformPoint(new Vector3(0, _gaodu2, _gaodu3)).y;
             _gaodu = Mathf.Lerp(_min, _max, gaodu);
