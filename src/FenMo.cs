@@ -418,10 +418,7 @@ namespace Fenmo
         /// <returns></returns>
         bool CheckPoint(Vector3 start, Vector3 end, Vector3 point)
         {
-            if (((Mathf.Min(start.x, end.x)) <= (point.x) && (point.x) <= (Mathf.Max(start.x, end.x))) && ((Mathf.Min(start.y, end.y)) <= (point.y) && (point.y) <= (Mathf.Max(start.y, end.y))) && ((Mathf.Min(start.z, end.z)) <= (point.z) && (point.z) <= Mathf.Max(start.z, end.z)))
-                return true;
-            else
-                return false;
+            return Mathf.Min(start.x, end.x) <= point.x && point.x <= Mathf.Max(start.x, end.x) && Mathf.Min(start.y, end.y) <= point.y && point.y <= Mathf.Max(start.y, end.y) && Mathf.Min(start.z, end.z) <= point.z && point.z <= Mathf.Max(start.z, end.z);
         }
         /// <summary>
         /// 设置三角形信息
