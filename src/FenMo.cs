@@ -271,9 +271,8 @@ namespace Fenmo
         {
             hits.Clear();
             verts.Clear();
-            int i = 0;
             Vector3[] vert = new Vector3[3];
-            for (i = 0; i < _meshTriangles.Length; i += 3)
+            for (int i = 0; i < _meshTriangles.Length; i += 3)
             {
                 int a = _meshTriangles[i];
                 int b = _meshTriangles[i + 1];
@@ -283,9 +282,8 @@ namespace Fenmo
                 vert[2] = _meshVertices[c];
                 for (int iter = 0; iter < 3; iter++)
                 {
-                    Vector3 dir = Vector3.zero;
-                    Vector3 start = Vector3.zero;
-                    Vector3 end = Vector3.zero;
+                    Vector3 start;
+                    Vector3 end;
                     //最后一个
                     if (iter == 2)
                     {
@@ -297,10 +295,9 @@ namespace Fenmo
                         start = vert[iter];
                         end = vert[iter + 1];
                     }
-                    dir = end - start;
+                    Vector3 dir = end - start;
                     Ray ray = new Ray(start, dir.normalized);
-                    float dist = 0f;
-                    if (mid_Plane.Raycast(ray, out dist))
+                    if (mid_Plane.Raycast(ray, out float dist))
                     {
                         Vector3 pos = ray.GetPoint(dist);
                         //限定点的范围
@@ -393,9 +390,7 @@ namespace Fenmo
             if (vertcount > 0)
             {
                 uvs = new Vector2[vertcount];
-                float MaxValue_X = 0;
-                float MaxValue_Z = 0;
-                FindMaxValueXZ(out MaxValue_X, out MaxValue_Z);
+                FindMaxValueXZ(out float MaxValue_X, out float MaxValue_Z);
                 Vector3[] vertices = _mesh.vertices;
                 Vector3 last = vertices[vertices.Length - 1];
                 for (int i = 0; i < vertcount; i++)
@@ -447,8 +442,7 @@ namespace Fenmo
             {
                 //计算平面基点和法向量
                 Vector3 normal = new Vector3(0, 1, 0);
-                Vector3 point;
-                point = new Vector3(0, _gaodu, 0);
+                Vector3 point = new Vector3(0, _gaodu, 0);
                 mid_Plane.SetNormalAndPosition(normal, point);
                 pre_posit = this.transform.position;
             }
