@@ -155,7 +155,7 @@ namespace Fenmo
         /// <summary>
         /// 将gaodu转化为真实高度_gaodu
         /// </summary>
-        void Godu2()
+        void ConvertGaodu()
         {
             _max2 = _rongqi.transform.localToWorldMatrix.MultiplyPoint(new Vector3(0, _max, 0)).y;
             _min2 = _rongqi.transform.localToWorldMatrix.MultiplyPoint(new Vector3(0, _min, 0)).y;
@@ -192,7 +192,7 @@ namespace Fenmo
         /// </summary>
         void CaculteTypeAndMove()
         {
-            Godu2();
+            ConvertGaodu();
             //计算类型
             ChangeType();
             //计算shader参数
